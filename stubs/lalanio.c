@@ -287,7 +287,7 @@ int LALanioStartCyclicTransmit(int handle, CyclicTransmitCallBack callback, void
 
     pthread_mutex_lock(&lock);
     l = get(handle);
-    if (l != NULL && callback != NULL && !l->transmitting)
+    if (l != NULL && !l->transmitting)
     {
         l->callback = callback;
         l->user = user;
