@@ -6,6 +6,12 @@ namespace LA2R3AcyclicsampleCsharp
 
         protected override void Dispose(bool disposing)
         {
+            if (disposing && !IsDisposed)
+            {
+                // Stops the transmission and closes the connection, then pairs the Init call.
+                CONNECT.Checked = false;
+                FENBERIO.LALanio.End();
+            }
             if (disposing && (components != null))
             {
                 components.Dispose();

@@ -37,8 +37,8 @@ namespace LA2R3AcyclicsampleCsharp
         public LA2R3ACYCLICSAMPLE()
         {
             InitializeComponent();
-            // The library is initialised before any other LALanio call; the finalizer's End call
-            // is its pair.
+            // The library is initialised before any other LALanio call; the End call in Dispose,
+            // or in the finalizer for a form never disposed, is its pair.
             FENBERIO.LALanio.Init();
             pAI1 = this.AI1;
             pAI2 = this.AI2;
@@ -48,8 +48,7 @@ namespace LA2R3AcyclicsampleCsharp
         //終了処理
         ~LA2R3ACYCLICSAMPLE()
         {
-            // Runs on the finalizer thread at an unspecified time after the form is no longer
-            // referenced, not when the window closes.
+            // Runs only for a form that is never disposed, since disposal suppresses finalization.
             FENBERIO.LALanio.End();
         }
 
@@ -77,6 +76,9 @@ namespace LA2R3AcyclicsampleCsharp
             //切断
             else
             {
+                // Unticking Cyclic Transmit stops a transmission while the handle is still open.
+                if (this.connected)
+                    CYCLICTRANSMIT.Checked = false;
                 FENBERIO.LALanio.Close(lanio);
                 this.connected = false;
             }

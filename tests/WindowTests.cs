@@ -80,7 +80,6 @@ namespace LA2R3AcyclicsampleCsharp.Tests
 
         public void Dispose()
         {
-            Find<CheckBox>("CONNECT").Checked = false;
             window.Dispose();
         }
 
@@ -163,8 +162,11 @@ namespace LA2R3AcyclicsampleCsharp.Tests
                 Assert.Null(Message(() => connect.Checked = true));
                 unit.Said("connect");
                 Assert.True(connect.Checked);
+                var cyclic = Find<CheckBox>("CYCLICTRANSMIT");
+                cyclic.Checked = true;
                 connect.Checked = false;
                 unit.Said("close");
+                Assert.False(cyclic.Checked);
             }
         }
 
@@ -205,6 +207,24 @@ namespace LA2R3AcyclicsampleCsharp.Tests
                 cyclic.Checked = false;
                 // At most the reading already under way still shows.
                 Assert.InRange(Changes(3, 1).Count, 0, 1);
+            }
+        }
+
+        [Fact]
+        public void ClosingTheWindowWhileTransmittingClosesTheConnectionAndEndsTheLibrary()
+        {
+            using (var unit = new Unit("1 2 3 4 5", "6 7 8 9 10"))
+            {
+                ConnectAndSet(0);
+                Find<CheckBox>("CYCLICTRANSMIT").Checked = true;
+                Assert.Equal(2, Changes(2).Count);
+                // A second Init holds the library, so the window itself must close the connection.
+                FENBERIO.LALanio.Init();
+                window.Close();
+                unit.Said("close");
+                FENBERIO.LALanio.End();
+                // Once the window's End has run too, the library takes no connection.
+                Assert.Equal(-1, FENBERIO.LALanio.ConnectDirect("127.0.0.1", 2000));
             }
         }
 
