@@ -1,5 +1,0 @@
-using System.Windows.Forms;
-
-namespace LA2R3AcyclicsampleCsharp
-{
-}
