@@ -173,9 +173,8 @@ namespace LA2R3AcyclicsampleCsharp
             // The delegate is stored in a field so the garbage collector cannot reclaim it while
             // the native library still holds the function pointer; a local alone would leave the
             // pointer dangling once this method returns.
-            FENBERIO.LALanio.CyclicTransmitCallBack CallBack = new FENBERIO.LALanio.CyclicTransmitCallBack(callback);
-            this.cyclicCallBack = CallBack;
-            ret = FENBERIO.LALanio.StartCyclicTransmit(lanio, CallBack, IntPtr.Zero);
+            this.cyclicCallBack = new FENBERIO.LALanio.CyclicTransmitCallBack(callback);
+            ret = FENBERIO.LALanio.StartCyclicTransmit(lanio, this.cyclicCallBack, IntPtr.Zero);
             if (ret == 0)
             {
                 throw new Exception("Cyclic Start error");
@@ -207,7 +206,7 @@ namespace LA2R3AcyclicsampleCsharp
             {
              // Five ints are copied from the native buffer, but only the first three are shown.
              int[] ai_buf = new int[5];
-             Marshal.Copy(ai, ai_buf, 0, 5);
+             Marshal.Copy(ai, ai_buf, 0, ai_buf.Length);
              // When the first channel holds 0x08000000, all three boxes show "error" instead of
              // numbers, and the other two channels are not shown.
              if (ai_buf[0] == 0x08000000)//error
